@@ -1,0 +1,232 @@
+// Stand-in for the Unity engine's UI, not the real one: the controls the project builds on, with
+// the members that it calls.
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Selectable : UIBehaviour
+    {
+        public enum Transition
+        {
+            None,
+            ColorTint,
+            SpriteSwap,
+            Animation,
+        }
+
+        [SerializeField] private Transition m_Transition = Transition.ColorTint;
+        [SerializeField] private bool m_Interactable = true;
+
+        public Transition transition
+        {
+            get { return m_Transition; }
+            set { m_Transition = value; }
+        }
+
+        public bool interactable
+        {
+            get { return m_Interactable; }
+            set { m_Interactable = value; }
+        }
+
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+        }
+
+        public virtual void OnPointerUp(PointerEventData eventData)
+        {
+        }
+
+        public virtual void OnPointerEnter(PointerEventData eventData)
+        {
+        }
+
+        public virtual void OnPointerExit(PointerEventData eventData)
+        {
+        }
+    }
+
+    public class Button : Selectable
+    {
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        public enum ToggleTransition
+        {
+            None,
+            Fade,
+        }
+
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+
+        [SerializeField] private bool m_IsOn;
+        [SerializeField] private ToggleGroup m_Group;
+
+        public ToggleTransition toggleTransition = ToggleTransition.Fade;
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        /// <summary>
+        /// Setting a group unregisters from the old one and registers with the new one.
+        /// </summary>
+        public ToggleGroup group
+        {
+            get { return m_Group; }
+            set
+            {
+                if (m_Group != null)
+                {
+                    m_Group.UnregisterToggle(this);
+                }
+                m_Group = value;
+                if (value != null)
+                {
+                    value.RegisterToggle(this);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Turning on first turns the group's others off, then raises onValueChanged.
+        /// </summary>
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set
+            {
+                if (m_IsOn == value)
+                {
+                    return;
+                }
+                m_IsOn = value;
+                if (value && m_Group != null)
+                {
+                    m_Group.NotifyToggleOn(this);
+                }
+                onValueChanged.Invoke(value);
+            }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && interactable)
+            {
+                isOn = !isOn;
+            }
+        }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        private readonly List<Toggle> m_Toggles = new List<Toggle>();
+
+        public void RegisterToggle(Toggle toggle)
+        {
+            if (!m_Toggles.Contains(toggle))
+            {
+                m_Toggles.Add(toggle);
+            }
+        }
+
+        public void UnregisterToggle(Toggle toggle)
+        {
+            m_Toggles.Remove(toggle);
+        }
+
+        internal void NotifyToggleOn(Toggle toggle)
+        {
+            foreach (Toggle other in m_Toggles.ToArray())
+            {
+                if (other != toggle)
+                {
+                    other.isOn = false;
+                }
+            }
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        [SerializeField] private float m_Value;
+
+        public SliderEvent onValueChanged = new SliderEvent();
+
+        /// <summary>
+        /// Clamped to 0..1; a change raises onValueChanged.
+        /// </summary>
+        public float value
+        {
+            get { return m_Value; }
+            set
+            {
+                float clamped = Mathf.Clamp(value, 0f, 1f);
+                if (clamped != m_Value)
+                {
+                    m_Value = clamped;
+                    onValueChanged.Invoke(clamped);
+                }
+            }
+        }
+    }
+
+    public class Scrollbar : Selectable
+    {
+        public enum Direction
+        {
+            LeftToRight,
+            RightToLeft,
+            BottomToTop,
+            TopToBottom,
+        }
+
+        public class ScrollEvent : UnityEvent<float>
+        {
+        }
+
+        [SerializeField] private Direction m_Direction;
+        [SerializeField] private float m_Value;
+        [SerializeField] private float m_Size = 0.2f;
+
+        public ScrollEvent onValueChanged = new ScrollEvent();
+
+        public Direction direction
+        {
+            get { return m_Direction; }
+            set { m_Direction = value; }
+        }
+
+        /// <summary>
+        /// Clamped to 0..1; a change raises onValueChanged.
+        /// </summary>
+        public float value
+        {
+            get { return m_Value; }
+            set
+            {
+                float clamped = Mathf.Clamp(value, 0f, 1f);
+                if (clamped != m_Value)
+                {
+                    m_Value = clamped;
+                    onValueChanged.Invoke(clamped);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Clamped to 0..1; raises no event.
+        /// </summary>
+        public float size
+        {
+            get { return m_Size; }
+            set { m_Size = Mathf.Clamp(value, 0f, 1f); }
+        }
+    }
+}
