@@ -501,6 +501,14 @@ namespace client_update_manager
                 fs.Close();
                 fs.Dispose();
                 logger.Log("Bundle cached complete. Name={0}", fileName);
+                RemoveBundleToSave(fileName);
+            }
+        }
+
+        private void RemoveBundleToSave(string fileName)
+        {
+            lock(fileOperationLock)
+            {
                 bundlesToSave.Remove(fileName);
                 if (bundlesToSave.Count <= 0)
                 {
@@ -607,6 +615,7 @@ namespace client_update_manager
                             if (!string.IsNullOrEmpty(requestList[i].error))
                             {
                                 failedBundles.Add(requestList[i].url, requestList[i].error);
+                                RemoveBundleToSave(bundleName);
                             }
                             else
                             {
@@ -620,6 +629,7 @@ namespace client_update_manager
                                 catch(Exception ex)
                                 {
                                     failedBundles.Add(requestList[i].url, string.Format("Caching failed. ErrorMessage={0}. StackTrace={1}", ex.Message, ex.StackTrace));
+                                    RemoveBundleToSave(bundleName);
                                 }
                             }
                         }
