@@ -36,14 +36,14 @@ namespace Game.UI
         
 		/// <summary>
 		/// The order matters: hide all, show the new state, then rescale. UpdateScale reads
-		/// _currentState, which still holds the previous state at this point.
+		/// _currentState, so it holds the new state by then.
 		/// </summary>
 		private bool ChangeState(string state) {
 
 			if (ContainsState(state)) {
 				HideAllStateGameObject();
 				ShowStateGameObject(state);
-				// When the setter is used for the first time, _currentState is still null here.
+				_currentState = state;
 				UndateCurrentStateGameObject();
 
 				return true;
