@@ -273,9 +273,7 @@ namespace Game.UI
                 item.Dispose();
                 RemoveItemEventListener(item);
                 item.transform.parent = null;
-                // Destroys the item component only; its GameObject stays in the scene, detached
-                // from the list.
-                DestroyImmediate(item);
+                DestroyImmediate(item.gameObject);
                 return item;
             }
             return null;
