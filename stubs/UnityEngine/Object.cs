@@ -276,15 +276,21 @@ namespace UnityEngine
             Time.unscaledDeltaTime = deltaTime;
             Time.time += deltaTime;
 
-            Behaviour[] behaviours = Scene.behaviours.ToArray();
-            foreach (Behaviour behaviour in behaviours)
+            // Behaviours that a Start makes are started in the same frame.
+            Behaviour[] due;
+            while ((due = Scene.behaviours.Where(b => b.enableCalled && !b.started).ToArray()).Length > 0)
             {
-                if (behaviour.enableCalled && !behaviour.started)
+                foreach (Behaviour behaviour in due)
                 {
-                    behaviour.started = true;
-                    Scene.Invoke(behaviour, "Start");
+                    if (behaviour.enableCalled && !behaviour.started)
+                    {
+                        behaviour.started = true;
+                        Scene.Invoke(behaviour, "Start");
+                    }
                 }
             }
+
+            Behaviour[] behaviours = Scene.behaviours.ToArray();
             foreach (string method in new[] { "Update", "LateUpdate" })
             {
                 foreach (Behaviour behaviour in behaviours)
