@@ -137,11 +137,9 @@ namespace Game.ExtendUI
         /// <param name="isExtra">是否被动进度条</param>
         public void SetPrograssPercent(float percent, bool isBase, bool isExtra, bool needEase = true)
         {
-            // Both branches resize extraBar; with both flags set the second call replaces the
-            // first tween with the same target.
             if (isBase)
             {
-                UpdateBarScale(extraBar, percent / 100.0f, needEase);
+                UpdateBarScale(baseBar, percent / 100.0f, needEase);
             }
             if (isExtra)
             {
@@ -335,9 +333,6 @@ namespace Game.ExtendUI
                 OnRepeatEnd();
                 return;
             }
-            // addTimes is forced to 1 before use as the loop count, so the no-stun path plays
-            // exactly one extra pass whatever count was requested.
-            addTimes = 1;
             if (isAddProgress)
             {
                 //先将进度条加满，然后等待溢出的补充，再次填满
