@@ -31,6 +31,17 @@ namespace UnityEngine.UI
             set { m_Interactable = value; }
         }
 
+        /// <summary>
+        /// Stores value clamped to 0..1; true when that changed the field.
+        /// </summary>
+        internal static bool SetClamped(ref float field, float value)
+        {
+            float clamped = Mathf.Clamp(value, 0f, 1f);
+            bool changed = clamped != field;
+            field = clamped;
+            return changed;
+        }
+
         public virtual void OnPointerDown(PointerEventData eventData)
         {
         }
@@ -167,11 +178,9 @@ namespace UnityEngine.UI
             get { return m_Value; }
             set
             {
-                float clamped = Mathf.Clamp(value, 0f, 1f);
-                if (clamped != m_Value)
+                if (SetClamped(ref m_Value, value))
                 {
-                    m_Value = clamped;
-                    onValueChanged.Invoke(clamped);
+                    onValueChanged.Invoke(m_Value);
                 }
             }
         }
@@ -211,11 +220,9 @@ namespace UnityEngine.UI
             get { return m_Value; }
             set
             {
-                float clamped = Mathf.Clamp(value, 0f, 1f);
-                if (clamped != m_Value)
+                if (SetClamped(ref m_Value, value))
                 {
-                    m_Value = clamped;
-                    onValueChanged.Invoke(clamped);
+                    onValueChanged.Invoke(m_Value);
                 }
             }
         }
@@ -226,7 +233,7 @@ namespace UnityEngine.UI
         public float size
         {
             get { return m_Size; }
-            set { m_Size = Mathf.Clamp(value, 0f, 1f); }
+            set { SetClamped(ref m_Size, value); }
         }
     }
 }

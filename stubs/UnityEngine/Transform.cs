@@ -235,7 +235,7 @@ namespace UnityEngine
         /// </summary>
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
-            Vector3 point = rect.InverseTransformPoint(screenPoint);
+            Vector3 point = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, 0));
             localPoint = new Vector2(point.x, point.y);
             return true;
         }
