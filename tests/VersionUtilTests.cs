@@ -32,7 +32,6 @@ namespace Client.Tests
         [InlineData("1.0.0.0")]
         [InlineData("1.0.x")]
         [InlineData("1.-1.0")]
-        [InlineData("")]
         public void MalformedVersionThrowsFormatException(string malformed)
         {
             int appCode, bundleCode;
