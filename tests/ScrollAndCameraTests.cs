@@ -126,6 +126,12 @@ namespace Client.Tests
             Assert.Equal(48.352f, Drag(page, 200, 300), 2);
             Assert.Equal(new[] { 1, 0 }, changes);
             Assert.Equal(0, content.anchoredPosition.x, 0);
+
+            // From a page that was set, a drag past the last page stretches from it and springs back.
+            page.SetCurrentPage(2);
+            Assert.Equal(-848.352f, Drag(page, 300, 200), 2);
+            Assert.Equal(new[] { 1, 0, 2 }, changes);
+            Assert.Equal(-800, content.anchoredPosition.x, 0);
         }
 
         [Fact]

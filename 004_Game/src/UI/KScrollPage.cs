@@ -160,7 +160,6 @@ namespace Game.UI
 				_contentTransform.anchoredPosition = new Vector2(contentPositionX, _contentTransform.anchoredPosition.y);
 
 				UpdateContentRect();
-				UpdateMoveableRect(1);
 				UpdatePrevData();
 				
 				if (_pageArrow != null) {
@@ -177,6 +176,7 @@ namespace Game.UI
 				
 				
 				_currentPage = page;
+				UpdateMoveableRect(1);
 			}
 		}
 
