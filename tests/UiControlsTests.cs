@@ -144,30 +144,36 @@ namespace Client.Tests
         [Fact]
         public void KToggleGroupKeepsOneOnAndReportsTheIndex()
         {
-            GameObject go = Node("tabs");
-            KToggleGroup group = go.AddComponent<KToggleGroup>();
-            KToggle[] toggles = new KToggle[3];
-            for (int i = 0; i < toggles.Length; i++)
+            // A tabs prefab whose tabs are saved in its group, the first one on.
+            GameObject prefab = Node("tabs");
+            prefab.SetActive(false);
+            KToggleGroup prefabGroup = prefab.AddComponent<KToggleGroup>();
+            for (int i = 0; i < 3; i++)
             {
-                GameObject tab = Node("tab" + i, go);
+                GameObject tab = Node("tab" + i, prefab);
                 Node("checkmark", tab);
-                toggles[i] = tab.AddComponent<KToggle>();
-                group.RegisterToggle(toggles[i]);
+                KToggle tabToggle = tab.AddComponent<KToggle>();
+                tabToggle.group = prefabGroup;
+                tabToggle.isOn = i == 0;
             }
+            GameObject go = Object.Instantiate(prefab);
+            go.SetActive(true);
+            KToggleGroup group = go.GetComponent<KToggleGroup>();
+            KToggle[] toggles = go.GetComponentsInChildren<KToggle>();
             Frames(1);
             string raised = "";
             group.onSelectedIndexChanged.AddListener(index => raised += index);
 
-            group.SetInitIndex(1);
-            group.SetInitIndex(1);
-            Assert.Equal("1", raised);
-            Assert.Equal(new[] { false, true, false }, toggles.Select(t => t.isOn));
-
             toggles[2].OnPointerClick(Pointer);
-            Assert.Equal("12", raised);
+            Assert.Equal("2", raised);
             Assert.Equal(2, group.SelectIndex);
-            Assert.False(toggles[1].isOn);
-            Assert.False(toggles[1].transform.Find("checkmark").gameObject.activeSelf);
+            Assert.Equal(new[] { false, false, true }, toggles.Select(t => t.isOn));
+            Assert.False(toggles[0].transform.Find("checkmark").gameObject.activeSelf);
+
+            group.SetInitIndex(1);
+            group.SetInitIndex(1);
+            Assert.Equal("21", raised);
+            Assert.Equal(new[] { false, true, false }, toggles.Select(t => t.isOn));
 
             group.SetAllToggleFalse();
             Assert.Equal(-1, group.SelectIndex);
@@ -176,6 +182,8 @@ namespace Client.Tests
             group.UnregisterToggle(toggles[0]);
             Assert.Null(toggles[0].group);
             Assert.Equal(new[] { toggles[1], toggles[2] }, group.GetToggleList());
+            group.RegisterToggle(toggles[0]);
+            Assert.Equal(toggles, group.GetToggleList());
         }
 
         [Fact]

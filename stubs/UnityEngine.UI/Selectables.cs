@@ -102,6 +102,27 @@ namespace UnityEngine.UI
         }
 
         /// <summary>
+        /// An enabled toggle is in its group; a disabled one leaves it and keeps the reference.
+        /// </summary>
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            if (m_Group != null)
+            {
+                m_Group.RegisterToggle(this);
+            }
+        }
+
+        protected override void OnDisable()
+        {
+            if (m_Group != null)
+            {
+                m_Group.UnregisterToggle(this);
+            }
+            base.OnDisable();
+        }
+
+        /// <summary>
         /// Turning on first turns the group's others off, then raises onValueChanged.
         /// </summary>
         public bool isOn
