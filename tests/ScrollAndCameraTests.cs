@@ -177,10 +177,13 @@ namespace Client.Tests
         [Fact]
         public void CameraRotationMoveTurnsWithADragThenOnItsOwnAndClampsThePitch()
         {
+            // A level camera with a roll starts level.
             CameraRotationMove orbit = Node("orbit camera").AddComponent<CameraRotationMove>();
+            orbit.transform.rotation = Quaternion.Euler(0, 40, 10);
             orbit.target = Node("orbit target").transform;
             Frames(1);
-            Assert.Equal(1, orbit.x, 4);
+            Assert.Equal(41, orbit.x, 4);
+            Assert.Equal(0, orbit.y, 4);
 
             orbit.SetCameraParam(12500, 30000, 500000, 0, 500);
             Input.SetTouches(new Touch { phase = TouchPhase.Moved });
@@ -188,15 +191,15 @@ namespace Client.Tests
             Frames(1);
             Input.SetTouches();
             Input.SetAxis("Mouse X", 0);
-            Assert.Equal(-9, orbit.x, 4);
-            Assert.Equal(351, orbit.transform.eulerAngles.y, 2);
+            Assert.Equal(31, orbit.x, 4);
+            Assert.Equal(31, orbit.transform.eulerAngles.y, 2);
             Assert.Equal(30, orbit.transform.eulerAngles.x, 2);
             Assert.Equal(12.5f, Vector3Length(orbit.transform.position - orbit.target.position), 3);
 
             Frames(4);
-            Assert.Equal(-9, orbit.x, 4);
+            Assert.Equal(31, orbit.x, 4);
             Frames(6);
-            Assert.True(orbit.x > -9);
+            Assert.True(orbit.x > 31);
 
             orbit.SetCameraParam(0, 100000, 0, 0, 0);
             Frames(1);

@@ -146,10 +146,13 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// An angle within float error below 0 reads 0, not 360.
+        /// </summary>
         private static float Degrees(double radians)
         {
             double degrees = radians / Deg2Rad % 360;
-            return (float)(degrees < 0 ? degrees + 360 : degrees);
+            return (float)(degrees < -1e-4 ? degrees + 360 : Math.Max(degrees, 0));
         }
 
         public static Quaternion operator *(Quaternion a, Quaternion b)
