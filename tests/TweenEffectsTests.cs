@@ -56,14 +56,22 @@ namespace Client.Tests
             Assert.Equal(3, FillsStarted(Rect(extraBar), 60));
             Assert.Equal(80, Rect(extraBar).sizeDelta.x, 3);
 
+            // A tinted bar blinks; once stopped it is white, and blinks white again.
+            extraImage.color = new Color(1, 0.5f, 0, 1);
             bars.SetExBarBlink(true);
             Frames(2, Step);
             Assert.Equal(0.75f, extraImage.color.a, 3);
             bars.SetExBarBlink(false);
             Frames(2, Step);
             Assert.Equal(1, extraImage.color.a);
+            bars.SetExBarBlink(true);
+            Frames(1, Step);
+            Color blinking = extraImage.color;
+            Assert.Equal(new[] { 1f, 1f, 1f, 0.625f }, new[] { blinking.r, blinking.g, blinking.b, blinking.a });
+            bars.SetExBarBlink(false);
 
-            bars.SetPrograssPercent(100, false, true);
+            // Disposed while a fill runs, the bar stays as it was.
+            bars.SetBarToFull(40, true, 3);
             Frames(2, Step);
             bars.SetExBarBlink(true);
             bars.Dispose();

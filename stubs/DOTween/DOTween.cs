@@ -104,14 +104,20 @@ namespace DG.Tweening
         }
 
         /// <summary>
-        /// Tweens the alpha alone, from the colour the getter gives when the tween starts.
+        /// Tweens the alpha alone, from the alpha when the tween starts, of the colour the getter
+        /// gives at each step.
         /// </summary>
         public static Tweener ToAlpha(DOGetter<Color> getter, DOSetter<Color> setter, float endValue, float duration)
         {
             return Add(duration, () =>
             {
-                Color start = getter();
-                return t => setter(new Color(start.r, start.g, start.b, start.a + (endValue - start.a) * t));
+                float start = getter().a;
+                return t =>
+                {
+                    Color color = getter();
+                    color.a = start + (endValue - start) * t;
+                    setter(color);
+                };
             });
         }
 
@@ -136,7 +142,15 @@ namespace DG.Tweening
             {
                 foreach (Tweener tweener in tweens.ToArray())
                 {
-                    tweener.Advance(Time.deltaTime);
+                    // Safe mode: a tween that throws is killed and the others go on.
+                    try
+                    {
+                        tweener.Advance(Time.deltaTime);
+                    }
+                    catch (Exception)
+                    {
+                        tweener.killed = true;
+                    }
                 }
                 tweens.RemoveAll(tweener => tweener.killed);
             }
