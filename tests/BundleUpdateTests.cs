@@ -233,6 +233,31 @@ namespace Client.Tests
             Assert.Contains("404", message);
         }
 
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void BundleThatCannotBeSavedEndsInADownloadError(bool diskFull)
+        {
+            PlayerPrefs.SetString(GameInitParamManager.VERSION_KEY, "1.0.0");
+            Publish("1.0.1", false, new[] { "ui" });
+            // Larger than a file buffer, so on a full disk the write itself fails, not the closing flush.
+            File.WriteAllText(Path.Combine(served, "1.0.1", "ui"), new string('x', 20000));
+            Directory.CreateDirectory(Cached(""));
+            if (diskFull)
+            {
+                File.CreateSymbolicLink(Cached("ui"), "/dev/full");
+            }
+            else
+            {
+                Directory.CreateDirectory(Cached("ui"));
+            }
+
+            Assert.Equal(BundleUpdateErrorCode.BUNDLE_DOWNLOAD_ERROR, Run(false));
+            Assert.Contains("Caching failed", message);
+            Assert.Equal("1.0.0", PlayerPrefs.GetString(GameInitParamManager.VERSION_KEY));
+            Assert.False(File.Exists(Cached(GameInitParamManager.BUNDLE_HASH_FILE)));
+        }
+
         private sealed class SilentLogger : client_utils.ILogger
         {
             public void Log(string formatText, params object[] args)

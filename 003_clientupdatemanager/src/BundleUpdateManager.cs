@@ -497,10 +497,18 @@ namespace client_update_manager
                 object[] objs = (object[])ar.AsyncState;
                 FileStream fs = (FileStream)objs[0];
                 string fileName = (string)objs[1];
-                ar.AsyncWaitHandle.Close();
-                fs.Close();
-                fs.Dispose();
-                logger.Log("Bundle cached complete. Name={0}", fileName);
+                try
+                {
+                    fs.EndWrite(ar);
+                    ar.AsyncWaitHandle.Close();
+                    fs.Close();
+                    fs.Dispose();
+                    logger.Log("Bundle cached complete. Name={0}", fileName);
+                }
+                catch(Exception ex)
+                {
+                    failedBundles.Add(fileName, string.Format("Caching failed. ErrorMessage={0}. StackTrace={1}", ex.Message, ex.StackTrace));
+                }
                 RemoveBundleToSave(fileName);
             }
         }
@@ -614,7 +622,10 @@ namespace client_update_manager
                         {
                             if (!string.IsNullOrEmpty(requestList[i].error))
                             {
-                                failedBundles.Add(requestList[i].url, requestList[i].error);
+                                lock(fileOperationLock)
+                                {
+                                    failedBundles.Add(requestList[i].url, requestList[i].error);
+                                }
                                 RemoveBundleToSave(bundleName);
                             }
                             else
@@ -628,7 +639,10 @@ namespace client_update_manager
                                 }
                                 catch(Exception ex)
                                 {
-                                    failedBundles.Add(requestList[i].url, string.Format("Caching failed. ErrorMessage={0}. StackTrace={1}", ex.Message, ex.StackTrace));
+                                    lock(fileOperationLock)
+                                    {
+                                        failedBundles.Add(requestList[i].url, string.Format("Caching failed. ErrorMessage={0}. StackTrace={1}", ex.Message, ex.StackTrace));
+                                    }
                                     RemoveBundleToSave(bundleName);
                                 }
                             }
@@ -764,6 +778,8 @@ namespace client_update_manager
             bundlesSavingPath = string.Empty;
             loadedHashFileContent = string.Empty;
             finishCallback = null;
+            if (requestList != null)
+                requestList.ForEach(request => request.Dispose());
             requestList = null;
             isUpdating = false;
             loadedCount = 0;
@@ -772,7 +788,11 @@ namespace client_update_manager
             loadingBytes = 0;
             totalBytes = 0;
             threadCount = 0;
+            if (versionRequest != null)
+                versionRequest.Dispose();
             versionRequest = null;
+            if (hashFileRequest != null)
+                hashFileRequest.Dispose();
             hashFileRequest = null;
             bundlesToDownload = null;
             bundlesToSave = null;
