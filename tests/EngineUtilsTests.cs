@@ -52,6 +52,8 @@ namespace Client.Tests
         public void ProportionalScaleScalesInWorldSpaceThroughARotatedScaledParent()
         {
             GameObject effect = Node("effect");
+            // The root's own particle system does not get it scaled twice.
+            effect.AddComponent<ParticleSystem>();
             GameObject spark = Node("spark", effect);
             spark.AddComponent<ParticleSystem>();
             spark.SetActive(false);

@@ -22,6 +22,11 @@ namespace client_unity_utils
             for (var i = 0; i < edctedLen; i++)
             {
                 curTsf = ected[i].transform;
+                // A particle system on the root itself is left to the root's own step below.
+                if (curTsf == obj.transform)
+                {
+                    continue;
+                }
                 // Scale is applied in world space then mapped back, so a parent's rotation or
                 // scale does not skew the result.
                 newScale = curTsf.TransformVector(curTsf.localScale);
