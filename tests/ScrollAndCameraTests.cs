@@ -177,13 +177,14 @@ namespace Client.Tests
         [Fact]
         public void CameraRotationMoveTurnsWithADragThenOnItsOwnAndClampsThePitch()
         {
-            // A level camera with a roll starts level.
+            // A camera pitched a little up (eulerAngles.x reads 350) keeps that pitch.
             CameraRotationMove orbit = Node("orbit camera").AddComponent<CameraRotationMove>();
-            orbit.transform.rotation = Quaternion.Euler(0, 40, 10);
+            orbit.transform.rotation = Quaternion.Euler(-10, 40, 10);
             orbit.target = Node("orbit target").transform;
             Frames(1);
             Assert.Equal(41, orbit.x, 4);
-            Assert.Equal(0, orbit.y, 4);
+            Assert.Equal(-10, orbit.y, 3);
+            Assert.Equal(350, orbit.transform.eulerAngles.x, 3);
 
             orbit.SetCameraParam(12500, 30000, 500000, 0, 500);
             Input.SetTouches(new Touch { phase = TouchPhase.Moved });

@@ -154,10 +154,11 @@ public class CameraRotationMove : MonoBehaviour {
 	}
 	
 	static float ClampAngle (float angle, float min, float max) {
-		// Wraps by at most one turn before clamping.
+		// Wraps by at most one turn before clamping; above 180 an angle reads as the negative
+		// pitch it is, as eulerAngles gives 350 for -10.
 		if (angle < -360)
 			angle += 360;
-		if (angle > 360)
+		if (angle > 180)
 			angle -= 360;
 		return Mathf.Clamp (angle, min, max);
 	}
