@@ -83,6 +83,12 @@ namespace Client.Tests
             Assert.Equal("disable", label.State);
             button.interactable = true;
             Assert.Equal("normal", background.State);
+
+            // A state set while the button is hidden shows once it is shown again.
+            go.SetActive(false);
+            button.interactable = false;
+            go.SetActive(true);
+            Assert.Equal("disable", label.State);
         }
 
         [Fact]

@@ -30,6 +30,13 @@ namespace Game.UI
 			base.Start();
 		}
 
+		protected override void OnEnable() {
+
+			UpdateChildrenState();
+
+			base.OnEnable();
+		}
+
 		private void CreateStateChangeableList() {
 			_stateChangeableChildren = KComponentUtil.GetStateChangeableChildren(gameObject);
 		}
@@ -46,7 +53,7 @@ namespace Game.UI
 
 				_currentState = value;
 
-				// While inactive or after destruction, only the value is stored. The next Start
+				// While inactive or after destruction, only the value is stored. The next OnEnable
 				// pushes it to the children.
 				if (obj != null && IsActive()) {
 					UpdateChildrenState();
