@@ -181,6 +181,12 @@ namespace Client.Tests
             Assert.Equal("21", raised);
             Assert.Equal(new[] { false, true, false }, toggles.Select(t => t.isOn));
 
+            group.SelectIndex = -1;
+            Assert.Equal(-1, group.SelectIndex);
+            Assert.DoesNotContain(toggles, t => t.isOn);
+            group.SelectIndex = 1;
+            Assert.True(toggles[1].isOn);
+
             group.SetAllToggleFalse();
             Assert.Equal(-1, group.SelectIndex);
             Assert.DoesNotContain(toggles, t => t.isOn);

@@ -50,8 +50,8 @@ namespace Game.UI
 
         private void OnToggleValueChanged(bool isOn)
         {
-            // Off events are ignored; the event fires only when the first on toggle in list order
-            // changes.
+            // An off event only clears the index once no tracked toggle is on; the event fires
+            // only when the first on toggle in list order changes.
             if (isOn)
             {
                 int lastSelectIndex = _selectedIndex;
@@ -60,6 +60,10 @@ namespace Game.UI
                 {
                     TriggerChangeEvent();
                 }
+            }
+            else if (!_toggleList.Exists(toggle => toggle.isOn))
+            {
+                _selectedIndex = -1;
             }
         }
 
@@ -100,6 +104,12 @@ namespace Game.UI
             {
                 if (value != _selectedIndex)
                 {
+                    // -1 selects none: every toggle is turned off.
+                    if (value < 0)
+                    {
+                        SetAllToggleFalse();
+                        return;
+                    }
                     // The index is stored before isOn is set, so the change handler compares
                     // against the new value; use SetInitIndex when listeners must be told.
                     _selectedIndex = value;
@@ -128,7 +138,7 @@ namespace Game.UI
                 _toggleList[i].isOn = false;
             }
 
-            // Raises no event, since off events are ignored.
+            // Raises no event, since off events raise none.
             _selectedIndex = -1;
         }
 
