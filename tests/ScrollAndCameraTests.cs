@@ -20,8 +20,11 @@ namespace Client.Tests
         [Fact]
         public void KListLaysOutRenumbersRemovesAndSelects()
         {
-            GameObject listGo = Node("list");
+            // Under a half-scale canvas, items keep the template's own scale.
+            GameObject canvas = Node("list canvas");
+            GameObject listGo = Node("list", canvas);
             Node("item", listGo, 50, 20);
+            canvas.transform.localScale = new Vector3(0.5f, 0.5f, 1);
             KList list = listGo.AddComponent<KList>();
             list.SetGap(5, 4);
             list.SetPadding(1, 2, 3, 6);
@@ -35,6 +38,7 @@ namespace Client.Tests
             AssertAt(61, -1, a);
             AssertAt(61, -25, list[3]);
             Assert.Equal("item_1", a.name);
+            Assert.Equal(new Vector3(1, 1, 1), list[2].transform.localScale);
 
             GameObject removed = a.gameObject;
             list.RemoveItem(a);
@@ -48,6 +52,9 @@ namespace Client.Tests
             AssertAt(171, -1, list[3]);
             // The row ends at 171 + 50 + 2 = 223 wide: three 100-wide pages.
             Assert.Equal(3, list.CalculateTotalPage(new Vector2(100, 50)));
+            // Without d the row shrinks to 116 + 50 + 2 = 168 wide: two pages.
+            list.RemoveItem(3);
+            Assert.Equal(2, list.CalculateTotalPage(new Vector2(100, 50)));
 
             List<int> selected = new List<int>();
             list.onSelectedIndexChanged.AddListener(selected.Add);

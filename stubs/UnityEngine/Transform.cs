@@ -62,10 +62,17 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Keeps the world position, rotation and scale, as Unity does by default.
+        /// Keeps the world position, rotation and scale, as Unity does by default; with
+        /// worldPositionStays false the local ones are kept instead.
         /// </summary>
-        public void SetParent(Transform parent)
+        public void SetParent(Transform parent, bool worldPositionStays = true)
         {
+            if (!worldPositionStays)
+            {
+                Attach(parent);
+                Scene.Refresh(gameObject);
+                return;
+            }
             Vector3 worldPosition = position;
             Quaternion worldRotation = rotation;
             Vector3 worldScale = LossyScale();

@@ -108,9 +108,9 @@ namespace Game.UI
             {
                 GameObject go = GameObject.Instantiate(_template) as GameObject;
                 go.name = _template.name;
-                // Setting parent directly keeps world position; layout then overwrites
-                // anchoredPosition.
-                go.transform.parent = gameObject.transform;
+                // The template's local position, rotation and scale are kept under the list, so
+                // a scaled canvas does not rescale items; layout then overwrites anchoredPosition.
+                go.transform.SetParent(gameObject.transform, false);
                 go.SetActive(true);
 
                 T item = go.AddComponent<T>();
@@ -133,7 +133,7 @@ namespace Game.UI
         {
             GameObject go = GameObject.Instantiate(_template) as GameObject;
             go.name = _template.name;
-            go.transform.parent = gameObject.transform;
+            go.transform.SetParent(gameObject.transform, false);
             go.SetActive(true);
 
             T item = go.AddComponent<T>();
@@ -151,8 +151,8 @@ namespace Game.UI
         {
             RectTransform listTransform = GetComponent<RectTransform>();
             // 记录当前列表的最大宽度和最大高度
-            float listRight = listTransform.sizeDelta.x;
-            float listBottom = listTransform.sizeDelta.y;
+            float listRight = 0;
+            float listBottom = 0;
             for (int i = 0; i < _itemList.Count; i++)
             {
                 KListItemBase item = _itemList[i];
@@ -264,10 +264,14 @@ namespace Game.UI
 
         public KListItemBase RemoveItem(int index)
         {
-            // A removed item that was selected is not cleared from _selectedItem.
             KListItemBase item = _itemList[index];
             if (item != null)
             {
+                // A removed item that was selected leaves no selection behind.
+                if (item == _selectedItem)
+                {
+                    _selectedItem = null;
+                }
                 _itemList.RemoveAt(index);
                 UpdateItemListLayout();
                 item.Dispose();
