@@ -139,6 +139,12 @@ namespace Client.Tests
             Assert.Equal(-848.352f, Drag(page, 300, 200), 2);
             Assert.Equal(new[] { 1, 0, 2 }, changes);
             Assert.Equal(-800, content.anchoredPosition.x, 0);
+
+            // A new total from the last page goes back to the first, with its dot and arrows.
+            page.TotalPage = 2;
+            Assert.Equal(new[] { true, false }, Lit(pager));
+            Assert.False(arrow.transform.Find("Image_arrowPrev").gameObject.activeSelf);
+            Assert.True(arrow.transform.Find("Image_arrowNext").gameObject.activeSelf);
         }
 
         [Fact]

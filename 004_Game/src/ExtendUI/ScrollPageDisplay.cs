@@ -28,11 +28,16 @@ namespace Game.ExtendUI
         }
 
         /// <summary>
-        /// Adds dots without clearing old ones, so calling it twice doubles them; total must be at
-        /// least 1 for the dot lookup to succeed.
+        /// Replaces the dots of an earlier total and lights the first; total must be at least 1
+        /// for the dot lookup to succeed.
         /// </summary>
         public void SetTotalPage(int total)
         {
+            while (_list.ItemList.Count > 0)
+            {
+                _list.RemoveItem(0);
+            }
+            _currentPage = 0;
             for (int i = 0; i < total; i++)
             {
                 _list.AddItem<ScrollPageDisplayListItem>(null);

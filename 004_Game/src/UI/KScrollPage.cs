@@ -118,11 +118,15 @@ namespace Game.UI
 			get {
 				return _totalPage;
 			}
-			// Setting the total snaps back to page 0 and stops any motion, but
-			// onCurrentPageChanged is not raised.
+			// Setting the total snaps back to page 0, with the arrows and dots, and stops any
+			// motion, but onCurrentPageChanged is not raised.
 			set {
 
 				_totalPage = value;
+
+				if (_pageArrow != null) {
+					_pageArrow.UpdateArrow(0, _totalPage);
+				}
 
 				if (_pageDisplay != null) {
 					_pageDisplay.SetTotalPage(_totalPage);
