@@ -46,16 +46,19 @@ namespace Game.ExtendUI
             extraBar = null;
             extraBarImage = null;
 
-            // Dispose assumes all three tweeners exist; calling it before SetExBarBlink and both
-            // bar tweens have run hits a null tweener.
-            tweenerColor.Pause();
+            // Every tweener is killed, so none keeps writing to the released bars; Kill does
+            // nothing on one that never ran.
+            tweenerColor.Kill();
             tweenerColor = null;
 
-            barTweener.Pause();
+            barTweener.Kill();
             barTweener = null;
 
-            extraBarTweener.Pause();
+            extraBarTweener.Kill();
             extraBarTweener = null;
+
+            fullTweenr.Kill();
+            fullTweenr = null;
         }
 
         /// <summary>
