@@ -28,11 +28,11 @@ namespace Game.UI
 			transition = Selectable.Transition.None;
 			SetState (KButtonState.NORMAL);
 
-			UpdateHandleSize ();
-
-			// Both value and size are reset at start, after the handle has been sized.
+			// Both value and size are reset at start, then the handle is sized for them.
 			value = 0f;
 			size = 0;
+
+			UpdateHandleSize ();
 
 			base.Start ();
 		}
