@@ -11,7 +11,7 @@ namespace client_unity_utils
         private GameObject animObj;
         private Animator animatorOnObj;
         private AnimationClip currentAnimation;
-        private float lastValue;
+        private float lastSpeed;
 
         public void Init(GameObject animObject)
         {
@@ -72,12 +72,12 @@ namespace client_unity_utils
             // Stop toggles pausing: a second call restores the speed saved by the first.
             if (animatorOnObj.speed == 0)
             {
-                this.animatorOnObj.speed = lastValue;
+                this.animatorOnObj.speed = lastSpeed;
                 return;
             }
 
             // Saved only when not already at zero, so resuming never restores a zero speed.
-            lastValue = animatorOnObj.speed;
+            lastSpeed = animatorOnObj.speed;
             animatorOnObj.speed = 0;
         }
 

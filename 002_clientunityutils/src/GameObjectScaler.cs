@@ -15,13 +15,13 @@ namespace client_unity_utils
         public static void ProportionalScale(GameObject obj,Vector3 scaleValue)
         {
             // Includes inactive children so disabled effects are scaled too.
-            var ected = obj.GetComponentsInChildren<ParticleSystem>(true);
-            var edctedLen = ected.Length;
+            var particleSystems = obj.GetComponentsInChildren<ParticleSystem>(true);
+            var particleSystemCount = particleSystems.Length;
             Transform curTsf = null;
             Vector3 newScale;
-            for (var i = 0; i < edctedLen; i++)
+            for (var i = 0; i < particleSystemCount; i++)
             {
-                curTsf = ected[i].transform;
+                curTsf = particleSystems[i].transform;
                 // A particle system on the root itself is left to the root's own step below.
                 if (curTsf == obj.transform)
                 {

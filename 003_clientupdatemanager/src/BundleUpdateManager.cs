@@ -151,8 +151,8 @@ namespace client_update_manager
 
             if (PlayerPrefs.HasKey(versionKey))
             {
-                string _version = PlayerPrefs.GetString(versionKey);
-                if (VersionUtil.CompareVersion(_version, versionCode) < 0)
+                string storedVersion = PlayerPrefs.GetString(versionKey);
+                if (VersionUtil.CompareVersion(storedVersion, versionCode) < 0)
                 {
                     PlayerPrefs.SetString(versionKey, versionCode);
                     clearCacheCall.Invoke();

@@ -30,7 +30,7 @@ namespace Game.ExtendUI
         private float extraBarPercent = 0.0f;
         private Tweener delayBaseBarTweener = null;
 
-        private Tweener fullTweenr = null;
+        private Tweener fullTweener = null;
         private bool isAddProgress = false;
         private int addTimes = 0;
         private float progressEndPercent = 1;
@@ -57,8 +57,8 @@ namespace Game.ExtendUI
             extraBarTweener.Kill();
             extraBarTweener = null;
 
-            fullTweenr.Kill();
-            fullTweenr = null;
+            fullTweener.Kill();
+            fullTweener = null;
         }
 
         /// <summary>
@@ -165,8 +165,8 @@ namespace Game.ExtendUI
         private void UpdateBarScale(RectTransform bar, float percent, bool isEasing = true, bool needDelay = false)
         {
             // Any running fill/overflow sequence is paused first so it cannot keep overwriting the
-            // width being set now; fullTweenr must already exist.
-            fullTweenr.Pause();
+            // width being set now; fullTweener must already exist.
+            fullTweener.Pause();
 
             Tweener tweener;
             float currPercent;
@@ -243,7 +243,7 @@ namespace Game.ExtendUI
 
             progressEndPercent = endPercent;
 
-            fullTweenr.Pause();
+            fullTweener.Pause();
             if (isStun)
             {
                 // All four variants first run from the current extra percent to full (add) or
@@ -251,7 +251,7 @@ namespace Game.ExtendUI
                 if (isAdd)
                 {
                     //先将进度条加满，然后等待溢出的补充，再次填满
-                    fullTweenr = DOTween.To((value) =>
+                    fullTweener = DOTween.To((value) =>
                     {
                         extraBar.sizeDelta = new Vector2(value * baseBarScale.x, baseBarScale.y);
                     },
@@ -260,7 +260,7 @@ namespace Game.ExtendUI
                 else
                 {
                     //hp经验条掉血至0，等待血瓶的恢复，血量归零
-                    fullTweenr = DOTween.To((value) =>
+                    fullTweener = DOTween.To((value) =>
                     {
                         extraBar.sizeDelta = new Vector2(value * baseBarScale.x, baseBarScale.y);
                     },
@@ -272,7 +272,7 @@ namespace Game.ExtendUI
                 //不停顿
                 if (isAdd)
                 {
-                    fullTweenr = DOTween.To((value) =>
+                    fullTweener = DOTween.To((value) =>
                     {
                         extraBar.sizeDelta = new Vector2(value * baseBarScale.x, baseBarScale.y);
                     },
@@ -280,7 +280,7 @@ namespace Game.ExtendUI
                 }
                 else
                 {
-                    fullTweenr = DOTween.To((value) =>
+                    fullTweener = DOTween.To((value) =>
                     {
                         extraBar.sizeDelta = new Vector2(value * baseBarScale.x, baseBarScale.y);
                     },
@@ -294,7 +294,7 @@ namespace Game.ExtendUI
         /// </summary>
         private void RepeatToFullWithStun()
         {
-            fullTweenr.Pause();
+            fullTweener.Pause();
             // Each pass decrements addTimes; at 0 the final partial fill to progressEndPercent
             // runs.
             if (addTimes == 0)
@@ -307,7 +307,7 @@ namespace Game.ExtendUI
             if (isAddProgress)
             {
                 //先将进度条加满，然后等待溢出的补充，再次填满
-                fullTweenr = DOTween.To((value) =>
+                fullTweener = DOTween.To((value) =>
                 {
                     extraBar.sizeDelta = new Vector2(value * baseBarScale.x, baseBarScale.y);
                 },
@@ -318,7 +318,7 @@ namespace Game.ExtendUI
             else
             {
                 //hp经验条掉血至0，等待血瓶的恢复，血量归零
-                fullTweenr = DOTween.To((value) =>
+                fullTweener = DOTween.To((value) =>
                 {
                     extraBar.sizeDelta = new Vector2(value * baseBarScale.x, baseBarScale.y);
                 },
@@ -330,7 +330,7 @@ namespace Game.ExtendUI
         /// </summary>
         private void RepeatToFullNoStun()
         {
-            fullTweenr.Pause();
+            fullTweener.Pause();
             if (addTimes == 0)
             {
                 OnRepeatEnd();
@@ -339,7 +339,7 @@ namespace Game.ExtendUI
             if (isAddProgress)
             {
                 //先将进度条加满，然后等待溢出的补充，再次填满
-                fullTweenr = DOTween.To((value) =>
+                fullTweener = DOTween.To((value) =>
                 {
                     extraBar.sizeDelta = new Vector2(value * baseBarScale.x, baseBarScale.y);
                 },
@@ -349,7 +349,7 @@ namespace Game.ExtendUI
             else
             {
                 //hp经验条掉血至0，等待血瓶的恢复，血量归零
-                fullTweenr = DOTween.To((value) =>
+                fullTweener = DOTween.To((value) =>
                 {
                     extraBar.sizeDelta = new Vector2(value * baseBarScale.x, baseBarScale.y);
                 },
@@ -363,13 +363,13 @@ namespace Game.ExtendUI
         /// </summary>
         private void OnRepeatEnd()
         {
-            fullTweenr.Pause();
+            fullTweener.Pause();
 
             // The closing tween starts from 0 when adding and from 1 when draining, matching where
             // the last pass left the bar.
             if (isAddProgress)
             {
-                fullTweenr = DOTween.To((value) =>
+                fullTweener = DOTween.To((value) =>
                 {
                     extraBar.sizeDelta = new Vector2(value * baseBarScale.x, baseBarScale.y);
                 },
@@ -378,7 +378,7 @@ namespace Game.ExtendUI
             }
             else
             {
-                fullTweenr = DOTween.To((value) =>
+                fullTweener = DOTween.To((value) =>
                 {
                     extraBar.sizeDelta = new Vector2(value * baseBarScale.x, baseBarScale.y);
                 },

@@ -8,13 +8,13 @@ namespace Game.UI
         private float _scaleX = 1f;
         private float _scaleY = 1f;
 
-        private RectTransform _transfrom;
+        private RectTransform _transform;
         private Vector2 _originalSize;
 
         protected override void Awake()
         {
-            _transfrom = this.GetComponent<RectTransform>();
-            _originalSize = new Vector2(_transfrom.sizeDelta.x, _transfrom.sizeDelta.y);
+            _transform = this.GetComponent<RectTransform>();
+            _originalSize = new Vector2(_transform.sizeDelta.x, _transform.sizeDelta.y);
         }
 
         /// <summary>
@@ -25,9 +25,9 @@ namespace Game.UI
         {
             _scaleX = scaleX;
             _scaleY = scaleY;
-            if (_transfrom != null)
+            if (_transform != null)
             {
-                _transfrom.sizeDelta = new Vector2(_originalSize.x * _scaleX, _originalSize.y * _scaleY);
+                _transform.sizeDelta = new Vector2(_originalSize.x * _scaleX, _originalSize.y * _scaleY);
             }
         }
     }

@@ -116,9 +116,9 @@ namespace Game.UI
 					handleImage.ScaleX =(float)(newWidth / imageOriginalWidth); 
 				} else {
 
-					float imageOriginalWidth=handleRect.sizeDelta.y;
-					float newWidth=handleAreaRect.sizeDelta.y * size +imageOriginalWidth;
-					handleImage.ScaleY =(float)(newWidth / imageOriginalWidth); 
+					float imageOriginalHeight=handleRect.sizeDelta.y;
+					float newHeight=handleAreaRect.sizeDelta.y * size +imageOriginalHeight;
+					handleImage.ScaleY =(float)(newHeight / imageOriginalHeight); 
 				}
 			}
 		}

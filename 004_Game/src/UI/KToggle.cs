@@ -44,7 +44,7 @@ namespace Game.UI
 
 
         // 因为toggle 的逻辑和我们的实际需求不一致， 所以我们万不得已过度的去重写父类
-        #region life cycle fucntions
+        #region life cycle functions
 
         protected override void Awake()
         {

@@ -44,7 +44,7 @@ namespace Game.UI
 				HideAllStateGameObject();
 				ShowStateGameObject(state);
 				_currentState = state;
-				UndateCurrentStateGameObject();
+				UpdateCurrentStateGameObject();
 
 				return true;
 			}
@@ -81,7 +81,7 @@ namespace Game.UI
 					return;
 
 				_scaleX = value;
-				UndateCurrentStateGameObject();
+				UpdateCurrentStateGameObject();
 			}
 		}
 
@@ -94,11 +94,11 @@ namespace Game.UI
 					return;
 
 				_scaleY = value;
-				UndateCurrentStateGameObject();
+				UpdateCurrentStateGameObject();
 			}
 		}
 
-		protected void UndateCurrentStateGameObject() {
+		protected void UpdateCurrentStateGameObject() {
 			UpdateScale();
 		}
 

@@ -14,15 +14,15 @@ namespace Game.UIEffect
 	[RequireComponent(typeof(Text))]
 	public class UnderLine : MonoBehaviour
 	{
-		private Transform go;
+		private Transform underline;
 
 		void Start ()
 		{
 			RectTransform txtTransform = this.transform as RectTransform;   //获取到文本的Transform
 			// The copy brings along every component, including this script. Leaving this script on
 			// it would make another copy on every Start.
-			go = Instantiate (txtTransform, txtTransform.position, txtTransform.rotation) as Transform;  //复制文本
-			MonoBehaviour[] monoBehaviours = go.GetComponents<MonoBehaviour> ();   //删掉所有脚本
+			underline = Instantiate (txtTransform, txtTransform.position, txtTransform.rotation) as Transform;  //复制文本
+			MonoBehaviour[] monoBehaviours = underline.GetComponents<MonoBehaviour> ();   //删掉所有脚本
 			for (int i = 0; i < monoBehaviours.Length; i++) {
 				// Only the Text component is kept. Every other MonoBehaviour on the copy is
 				// destroyed.
@@ -32,26 +32,26 @@ namespace Game.UIEffect
 			}
 			// The parent is set after instantiation, so localScale and sizeDelta are copied by
 			// hand to match the original.
-			go.SetParent (txtTransform.parent);
-			go.localScale = txtTransform.localScale;
-			Text goText = go.GetComponent <Text> ();
-			goText.rectTransform.sizeDelta = txtTransform.sizeDelta;
+			underline.SetParent (txtTransform.parent);
+			underline.localScale = txtTransform.localScale;
+			Text underlineText = underline.GetComponent <Text> ();
+			underlineText.rectTransform.sizeDelta = txtTransform.sizeDelta;
 
 			//将文字变为_  _用数量来定义的(1个中文占2个长度，1个英文占1个长度)
 
 			StringBuilder stringBuilder = new StringBuilder ();
 			// One underscore per width unit, so characters that encode to more than one byte get
 			// two underscores.
-			for (int i = 0; i < Text_Length (goText.text); i++) {
+			for (int i = 0; i < Text_Length (underlineText.text); i++) {
 				stringBuilder.Append ("_");
 			}
-			goText.text = stringBuilder.ToString ();
+			underlineText.text = stringBuilder.ToString ();
 		}
 
 		public GameObject GetUnderlineObject ()
 		{
-			if (go != null) {
-				return go.gameObject;
+			if (underline != null) {
+				return underline.gameObject;
 			}
 			return null;
 		}
