@@ -1,4 +1,3 @@
-using client_main_interface;
 using System.Net.Sockets;
 using System.Collections.Generic;
 

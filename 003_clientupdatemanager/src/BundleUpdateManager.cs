@@ -630,7 +630,6 @@ namespace client_update_manager
                             }
                             else
                             {
-                            {
                                 loadedBytes += bundlesToDownloadSize[bundleName];
                                 logger.Log("Download bundle complete. URL={0}", requestList[i].url);
                                 try
@@ -645,7 +644,6 @@ namespace client_update_manager
                                     }
                                     RemoveBundleToSave(bundleName);
                                 }
-                            }
                         }
                         requestList[i].Dispose();
                         requestList[i] = null;

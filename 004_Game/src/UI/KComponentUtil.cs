@@ -32,9 +32,7 @@ namespace Game.UI
         {
             // Expects the named child to exist.
             GameObject child = GetChild(host, childName);
-            T t = child.GetComponent<T>();
-
-            return t;
+            return child.GetComponent<T>();
         }
 
         public static List<IStateChangeable> GetStateChangeableChildren(GameObject host)

@@ -106,7 +106,7 @@ namespace Game.UI
         {
             foreach (object data in dataList)
             {
-                GameObject go = GameObject.Instantiate(_template) as GameObject;
+                GameObject go = GameObject.Instantiate(_template);
                 go.name = _template.name;
                 // The template's local position, rotation and scale are kept under the list, so
                 // a scaled canvas does not rescale items; layout then overwrites anchoredPosition.
@@ -131,7 +131,7 @@ namespace Game.UI
 
         public T AddItemAt<T>(object data, int index) where T : KListItemBase
         {
-            GameObject go = GameObject.Instantiate(_template) as GameObject;
+            GameObject go = GameObject.Instantiate(_template);
             go.name = _template.name;
             go.transform.SetParent(gameObject.transform, false);
             go.SetActive(true);

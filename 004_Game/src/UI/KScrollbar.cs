@@ -113,12 +113,12 @@ namespace Game.UI
 					// original length. For example, with an area of 200, a handle of 20 and size
 					// 0.5, the scale is (100+20)/20 = 6.
 					float newWidth=handleAreaRect.sizeDelta.x * size +imageOriginalWidth;
-					handleImage.ScaleX =(float)(newWidth / imageOriginalWidth); 
+					handleImage.ScaleX =newWidth / imageOriginalWidth;
 				} else {
 
 					float imageOriginalHeight=handleRect.sizeDelta.y;
 					float newHeight=handleAreaRect.sizeDelta.y * size +imageOriginalHeight;
-					handleImage.ScaleY =(float)(newHeight / imageOriginalHeight); 
+					handleImage.ScaleY =newHeight / imageOriginalHeight;
 				}
 			}
 		}

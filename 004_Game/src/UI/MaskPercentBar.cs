@@ -10,7 +10,7 @@ namespace Game.UI
         {
             get { return (int)(_value * 100f); }
             // 50 gives 0.5; the getter truncates, so 0.999 reads as 99.
-            set { Value = (float)(value * 0.01f); }
+            set { Value = value * 0.01f; }
         }
 
         public float Value

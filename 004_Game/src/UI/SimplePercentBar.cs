@@ -20,7 +20,7 @@ namespace Game.UI
         public int Percent
         {
             get { return (int)(_value * 100f); }
-            set { Value = (float)(value * 0.01f); }
+            set { Value = value * 0.01f; }
         }
 
         public float Value

@@ -21,7 +21,7 @@ namespace Game.UIEffect
 			RectTransform txtTransform = this.transform as RectTransform;   //获取到文本的Transform
 			// The copy brings along every component, including this script. Leaving this script on
 			// it would make another copy on every Start.
-			underline = Instantiate (txtTransform, txtTransform.position, txtTransform.rotation) as Transform;  //复制文本
+			underline = Instantiate (txtTransform, txtTransform.position, txtTransform.rotation);  //复制文本
 			MonoBehaviour[] monoBehaviours = underline.GetComponents<MonoBehaviour> ();   //删掉所有脚本
 			for (int i = 0; i < monoBehaviours.Length; i++) {
 				// Only the Text component is kept. Every other MonoBehaviour on the copy is
