@@ -195,7 +195,7 @@ namespace Game.ExtendUI
                 {
                     bar.sizeDelta = new Vector2(value * baseBarScale.x, baseBarScale.y);
                 },
-                currPercent, percent, 0.5f).Play();
+                currPercent, percent, BarChangeTimeSlow).Play();
 
                 if (bar == baseBar)
                 {
